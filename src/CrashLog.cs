@@ -144,6 +144,43 @@ namespace IxlaDor
 
         }
 
+        /// <summary>
+        /// Sends the crash log request for CrashType and CrashIdxCnt and reads the reply: fifteen
+        /// words into reportData and, for the summary, the record count into CrashIdxCnt. A failed
+        /// write or read leaves reportData null and its error in ErrorStatusWrite or ErrorStatusRead.
+        /// </summary>
+        private unsafe void ReadCrashLogThread()
+        {
+            byte[] report = new byte[65];
+            uint bytesWritten = 0;
+            report[1] = 0x0A;
+            report[2] = 0xCA;
+            report[3] = CrashType;
+            report[4] = CrashIdxCnt;
+            reportData = null;
+            fixed (byte* buffer = report)
+            {
+                if (GlobalMembersCrash.WriteFile(WriteHandleToMyDevice, buffer, 65, &bytesWritten, null) == 0)
+                {
+                    ErrorStatusWrite = GlobalMembersCrash.GetLastError();
+                    return;
+                }
+                uint bytesReceived = 0;
+                if (GlobalMembersCrash.ReadFile(ReadHandleToMyDevice, buffer, 65, &bytesReceived, null) == 0)
+                {
+                    ErrorStatusRead = GlobalMembersCrash.GetLastError();
+                    return;
+                }
+                BytesReceived = bytesReceived;
+            }
+            uint[] words = new uint[15];
+            for (int i = 0; i < words.Length; i++)
+                words[i] = BitConverter.ToUInt32(report, 5 + 4 * i);
+            if (CrashType == 0)
+                CrashIdxCnt = report[4];
+            reportData = words;
+        }
+
         private void InitializeComponent()
         {
             this.crashList = new System.Windows.Forms.ListBox();
@@ -232,14 +269,13 @@ namespace IxlaDor
                 errorCountBox.Text = CountHex;
                 lineString = String.Format("{0:D}", CrashIdxCnt);
                 errorReportsBox.Text = lineString;
-                byte i;
+                int i;
                 // The bound is taken once here, because each GetCrashLog(1, i) call below
-                // overwrites CrashIdxCnt with i. With CrashIdxCnt at 255 the byte sum wraps to 0
-                // and no record is read.
-                byte logCnt = (byte)(CrashIdxCnt + 1);
+                // overwrites CrashIdxCnt with i. It is an int, so 255 records are all read.
+                int logCnt = CrashIdxCnt + 1;
                 for (i = 1; i < logCnt; i++)
                 {
-                    if (this.GetCrashLog(1, i) == TRUE)
+                    if (this.GetCrashLog(1, (byte)i) == TRUE)
                     {
                         if (this.reportData != null)
                         {

@@ -226,6 +226,10 @@ namespace IxlaDor
 
 		private System.Windows.Forms.Timer tmr_ThreadStatus;
 
+		private ToolStripMenuItem mnuCrashLog;
+
+		private string updateServerUrl;
+
 		private static string progSigForPredicate;
 
 		private static bool amInProgramReadFunction = false;
@@ -292,6 +296,7 @@ namespace IxlaDor
 			configuredForNewSerialTest = false;
 			printAppType = "";
 			hideUpdaterUi = false;
+			updateServerUrl = "http://updates.example/UsbUpdate/";
 			if (File.Exists(appDataPath + "AppConfig.xml"))
 			{
 				XmlTextReader xmlTextReader = new XmlTextReader(appDataPath + "AppConfig.xml");
@@ -359,6 +364,10 @@ namespace IxlaDor
 							if (xmlTextReader.Name == "NewSerialTest")
 							{
 								configuredForNewSerialTest = true;
+							}
+							else if (xmlTextReader.Name == "UpdateServer")
+							{
+								updateServerUrl = xmlTextReader.GetAttribute("url");
 							}
 							continue;
 						}
@@ -441,6 +450,7 @@ namespace IxlaDor
 					useLocalTestFiles = true;
 				}
 			}
+			RegisterForDeviceNotifications();
 			FileUpdateThreadResults = 0;
 			Thread fileUpdateThread = new Thread(FileUpdateThreadStart);
 			FileUpdateThread = fileUpdateThread;
@@ -462,6 +472,7 @@ namespace IxlaDor
 			this.openUpdateFileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.settingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.mnuChangeSettings = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuCrashLog = new System.Windows.Forms.ToolStripMenuItem();
 			this.statusStrip1 = new System.Windows.Forms.StatusStrip();
 			this.toolStripStatusLabel1 = new System.Windows.Forms.ToolStripStatusLabel();
 			this.toolStripStatusLabel2 = new System.Windows.Forms.ToolStripStatusLabel();
@@ -577,6 +588,14 @@ namespace IxlaDor
 			this.mnuChangeSettings.Size = new System.Drawing.Size(289, 38);
 			this.mnuChangeSettings.Text = "Change Settings";
 			 this.mnuChangeSettings.Click += new System.EventHandler(this.changeSettingsToolStripMenuItem_Click); 
+			// 
+			// mnuCrashLog
+			// 
+			this.settingsToolStripMenuItem.DropDownItems.Add(this.mnuCrashLog);
+			this.mnuCrashLog.Name = "mnuCrashLog";
+			this.mnuCrashLog.Size = new System.Drawing.Size(289, 38);
+			this.mnuCrashLog.Text = "Crash Log";
+			this.mnuCrashLog.Click += new System.EventHandler(this.mnuCrashLog_Click);
 			// 
 			// statusStrip1
 			// 
@@ -1404,6 +1423,7 @@ namespace IxlaDor
 				enablePrint = false;
 			}
 			Module1.DeviceConnectedFlag = 0;
+			autoUpdateComplete = false;
 			unlockStatus = false;
 			SetPrintButtonsEnabled(enable: false);
 		}
@@ -1612,9 +1632,12 @@ namespace IxlaDor
 			{
 				rfSetSelected(selected: false);
 				Module1.WhichTune = 129;
+				UpdateButtonStates(1);
+				TuneChanged(save: false);
 			}
 			else
 			{
+				UpdateButtonStates(1);
 				Module1.WhichTune = 128;
 				TuneChanged(save: false);
 			}
@@ -1627,9 +1650,12 @@ namespace IxlaDor
 			{
 				vcxoSetSelected(selected: false);
 				Module1.WhichTune = 130;
+				UpdateButtonStates(1);
+				TuneChanged(save: false);
 			}
 			else
 			{
+				UpdateButtonStates(1);
 				Module1.WhichTune = 128;
 				TuneChanged(save: false);
 			}
@@ -1647,6 +1673,7 @@ namespace IxlaDor
 			{
 				Module1.RfIndex = (byte)value;
 			}
+			UpdateButtonStates(1);
 			TuneChanged(save: false);
 		}
 
@@ -1662,6 +1689,7 @@ namespace IxlaDor
 				int num = Module1.RfIndex - 1;
 				Module1.RfIndex = (byte)num;
 			}
+			UpdateButtonStates(1);
 			TuneChanged(save: false);
 		}
 
@@ -1677,6 +1705,7 @@ namespace IxlaDor
 				int num = Module1.RfIndex + 1;
 				Module1.RfIndex = (byte)num;
 			}
+			UpdateButtonStates(1);
 			TuneChanged(save: false);
 		}
 
@@ -1687,7 +1716,7 @@ namespace IxlaDor
 
 		private void TuneChanged([MarshalAs(UnmanagedType.U1)] bool save)
 		{
-			if (Module1.LastTuneSelection != Module1.WhichTune || Module1.LastTuneValue != Module1.TuneValue)
+			if (save || Module1.LastTuneSelection != Module1.WhichTune || Module1.LastTuneValue != Module1.TuneValue)
 			{
 				Module1.LastTuneValue = Module1.TuneValue;
 				Module1.LastTuneSelection = Module1.WhichTune;
@@ -1838,7 +1867,7 @@ namespace IxlaDor
 					}
 				}
 				WebClient webClient = new WebClient();
-				string address = "http://updates.example/UsbUpdate/" + from;
+				string address = updateServerUrl + from;
 				webClient.DownloadFile(address, to);
 				return true;
 			}
@@ -1888,6 +1917,394 @@ namespace IxlaDor
 			btnUSA.BackColor = Color.FromArgb(200, 200, 200);
 			btnROW.BackColor = Color.FromArgb(byte.MaxValue, 20, 20);
 			usCanadaSelected = false;
+		}
+
+		private unsafe void RegisterForDeviceNotifications()
+		{
+			// DEV_BROADCAST_DEVICEINTERFACE_W: its size, type 5 (device interface), the HID class GUID, an empty name.
+			byte[] filter = new byte[32];
+			Module1.HidD_GetHidGuid(out Guid hidGuid);
+			BitConverter.GetBytes(filter.Length).CopyTo(filter, 0);
+			filter[4] = 5;
+			hidGuid.ToByteArray().CopyTo(filter, 12);
+			fixed (byte* notificationFilter = filter)
+			{
+				Module1.RegisterDeviceNotificationW(Handle, notificationFilter, 0u);
+			}
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		private unsafe bool TryToFindHIDDeviceFromVIDPID()
+		{
+			Module1.HidD_GetHidGuid(out Guid hidGuid);
+			IntPtr deviceInfoSet = Module1.SetupDiGetClassDevsW(ref hidGuid, IntPtr.Zero, IntPtr.Zero, 0x12u);
+			Module1.SP_DEVICE_INTERFACE_DATA interfaceData = new Module1.SP_DEVICE_INTERFACE_DATA();
+			interfaceData.cbSize = Marshal.SizeOf(interfaceData);
+			Module1.DeviceInterfaceDetailData = IntPtr.Zero;
+			for (uint index = 0u; Module1.DeviceInterfaceDetailData == IntPtr.Zero && Module1.SetupDiEnumDeviceInterfaces(deviceInfoSet, IntPtr.Zero, ref hidGuid, index, ref interfaceData) != 0; index++)
+			{
+				Module1.SetupDiGetDeviceInterfaceDetailW(deviceInfoSet, ref interfaceData, IntPtr.Zero, 0u, out uint size, IntPtr.Zero);
+				IntPtr detail = Marshal.AllocHGlobal((int)size);
+				*(int*)detail = (IntPtr.Size == 8) ? 8 : 6;
+				if (Module1.SetupDiGetDeviceInterfaceDetailW(deviceInfoSet, ref interfaceData, detail, size, out size, IntPtr.Zero) != 0 && new string((char*)(detail + 4)).ToLowerInvariant().Contains(Module1.DeviceVidPid))
+				{
+					Module1.DeviceInterfaceDetailData = detail;
+				}
+				else
+				{
+					Marshal.FreeHGlobal(detail);
+				}
+			}
+			Module1.SetupDiDestroyDeviceInfoList(deviceInfoSet);
+			return Module1.DeviceInterfaceDetailData != IntPtr.Zero;
+		}
+
+		private static byte[] NewReport(ushort command)
+		{
+			byte[] report = new byte[65];
+			report[1] = (byte)command;
+			report[2] = (byte)(command >> 8);
+			return report;
+		}
+
+		private static string ReportText(byte[] report, int index, int count)
+		{
+			return System.Text.Encoding.ASCII.GetString(report, index, count).TrimEnd('\0');
+		}
+
+		/// <summary>
+		/// Writes one report to the device and reads its reply into the same array. True when the reply
+		/// echoes the command with status 0.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		private unsafe bool SendReport(byte[] report)
+		{
+			char* path = (char*)((IntPtr)Module1.DeviceInterfaceDetailData + 4);
+			void* writeHandle = Module1.CreateFileW(path, 1073741824u, 3u, null, 3u, 0u, null);
+			void* readHandle = Module1.CreateFileW(path, 2147483648u, 3u, null, 3u, 0u, null);
+			ushort command = BitConverter.ToUInt16(report, 1);
+			uint count = 0u;
+			bool good;
+			fixed (byte* buffer = report)
+			{
+				good = Module1.WriteFile(writeHandle, buffer, 65u, &count, null) != 0 && Module1.ReadFile(readHandle, buffer, 65u, &count, null) != 0;
+			}
+			Module1.CloseHandle(writeHandle);
+			Module1.CloseHandle(readHandle);
+			return good && BitConverter.ToUInt16(report, 1) == command && report[3] == 0;
+		}
+
+		private void QueryThreadStart()
+		{
+			byte[] report = NewReport(51713);
+			if (!SendReport(report))
+			{
+				QueryThreadResults = 2;
+				return;
+			}
+			bootVersion = report[4];
+			Module1.ProductType = report[5];
+			passLevel = report[6];
+			Module1.FirmwareVersion = BitConverter.ToUInt16(report, 7);
+			Module1.FpgaVersion = BitConverter.ToUInt16(report, 9);
+			Module1.WebVersion = BitConverter.ToUInt16(report, 11);
+			Module1.ExtVersion = BitConverter.ToUInt16(report, 13);
+			Module1.VcxoIndex = BitConverter.ToUInt16(report, 15);
+			Module1.RfIndex = report[17];
+			Module1.OemOptionWord = BitConverter.ToUInt32(report, 18);
+			progSig = "*" + ReportText(report, 22, 5);
+			fpgaSig = "*" + ReportText(report, 27, 5);
+			extSig = "*" + ReportText(report, 32, 5);
+			wvwSig = "*" + ReportText(report, 37, 5);
+			serialNumberString = ReportText(report, 42, 13);
+			extName = ReportText(report, 55, 10);
+			QueryThreadResults = 1;
+		}
+
+		private void ProgramThreadStart()
+		{
+			byte[] report = NewReport(51714);
+			report[3] = (byte)fileInfo.type;
+			BitConverter.GetBytes(FileVersion).CopyTo(report, 4);
+			BitConverter.GetBytes(FileLength).CopyTo(report, 6);
+			System.Text.Encoding.ASCII.GetBytes((fileInfo.sig ?? "").TrimStart('*')).CopyTo(report, 10);
+			QueueStatusString("Programming " + fileInfo.name);
+			bool good = SendReport(report);
+			uint sum = 0u;
+			for (uint offset = 0u; good && offset < FileLength; offset += 56u)
+			{
+				byte count = (byte)Math.Min(56u, FileLength - offset);
+				report = NewReport(51715);
+				BitConverter.GetBytes(offset).CopyTo(report, 3);
+				report[7] = count;
+				Array.Copy(binData, offset, report, 8, count);
+				for (uint i = 0u; i < count; i++)
+				{
+					sum += binData[offset + i];
+				}
+				good = SendReport(report);
+				progressStatus = (offset + count) * 100 / FileLength;
+			}
+			report = NewReport(51716);
+			BitConverter.GetBytes(sum).CopyTo(report, 3);
+			ProgramThreadResults = (byte)((good && SendReport(report)) ? 1 : 2);
+		}
+
+		private void ResetThreadStart()
+		{
+			ResetThreadResults = (byte)(SendReport(NewReport(51717)) ? 1 : 2);
+		}
+
+		private void TuneThreadStart()
+		{
+			byte[] report = NewReport(Module1.UsbCommand);
+			report[3] = Module1.WhichTune;
+			BitConverter.GetBytes(Module1.TuneValue).CopyTo(report, 4);
+			SendReport(report);
+		}
+
+		private void SettingsThreadStart()
+		{
+			byte[] report;
+			if (manufactureRegionSN)
+			{
+				galdavioSerialUpdateState = GaldavioSerialUpdateState.Writing;
+				report = NewReport(51719);
+				report[3] = (byte)Module1.SettingsCommand;
+				System.Text.Encoding.ASCII.GetBytes(galdavioSerialChars).CopyTo(report, 4);
+			}
+			else
+			{
+				report = NewReport(51718);
+				BitConverter.GetBytes(Module1.OemOptionWord).CopyTo(report, 3);
+			}
+			bool good = SendReport(report);
+			if (manufactureRegionSN)
+			{
+				galdavioSerialUpdateState = good ? GaldavioSerialUpdateState.Written : GaldavioSerialUpdateState.Failed;
+			}
+			ThreadResult = (byte)(good ? 1 : 2);
+		}
+
+		private void TestThreadStart()
+		{
+			byte[] report = NewReport(51721);
+			bool good = SendReport(report);
+			tempVal = report[4];
+			TestThreadResults = (byte)((good && report[4] == 0) ? 1 : 2);
+		}
+
+		private void btnDFU_Click(object sender, EventArgs e)
+		{
+			if (!SendReport(NewReport(51720)))
+			{
+				listBox1.Items.Add("DFU request failed.");
+				return;
+			}
+			DeviceRemoved();
+			UpdateButtonStates(0);
+			listBox1.Items.Add("Device switching to DFU mode.");
+		}
+
+		private void ShowOpenUpdateFileDialog()
+		{
+			using (OpenFileDialog openFileDialog = new OpenFileDialog())
+			{
+				openFileDialog.Filter = "Update Files|*.velderel;*.p32;*.a32;*.e32;*.tcg;*.wvw;*.tcx|All files|*.*";
+				if (openFileDialog.ShowDialog(this) == DialogResult.OK)
+				{
+					TakeUpdateFile(openFileDialog.SafeFileName, openFileDialog.FileName);
+				}
+			}
+		}
+
+		private void TakeUpdateFile(string name, string path)
+		{
+			fileInfo = new VelderelFileInfo(name, path);
+			binData = File.ReadAllBytes(path);
+			FileLength = (uint)binData.Length;
+			FileVersion = (ushort)fileInfo.version;
+			toolStripStatusLabel1.Text = name;
+			UpdateButtonStates(1);
+		}
+
+		private void ChangeSettings()
+		{
+			if (manufactureRegionSN)
+			{
+				doGaldavioSerial();
+				return;
+			}
+			using (OemOptions oemOptions = new OemOptions(Module1.OemOptionWord))
+			{
+				if (oemOptions.ShowDialog(this) != DialogResult.OK)
+				{
+					return;
+				}
+				Module1.OemOptionWord = oemOptions.GetVars();
+			}
+			UpdateButtonStates(0);
+			usbThreadState = 2;
+			if ((SettingsThread == null || !SettingsThread.IsAlive))
+			{
+				listBox1.Items.Clear();
+				enablePrint = true;
+				Thread settingsThread = new Thread(SettingsThreadStart);
+				SettingsThread = settingsThread;
+				settingsThread.Start();
+			}
+		}
+
+		private unsafe void mnuCrashLog_Click(object sender, EventArgs e)
+		{
+			char* path = (Module1.DeviceInterfaceDetailData == IntPtr.Zero) ? null : ((char*)((IntPtr)Module1.DeviceInterfaceDetailData + 4));
+			using (CrashLog crashLog = new CrashLog(path))
+			{
+				crashLog.ShowDialog(this);
+			}
+		}
+
+		private void tmr_ThreadStatus_Tick(object sender, EventArgs e)
+		{
+			if (inTimer)
+			{
+				return;
+			}
+			inTimer = true;
+			try
+			{
+				Monitor.Enter(StatusQueue);
+				try
+				{
+					while (enablePrint && StatusQueue.Count > 0)
+					{
+						listBox1.Items.Add(StatusQueue.Dequeue());
+						listBox1.SelectedIndex = listBox1.Items.Count - 1;
+					}
+				}
+				finally
+				{
+					Monitor.Exit(StatusQueue);
+				}
+				progressBar_Status.Value = (int)Math.Min(progressStatus, 100u);
+				switch (usbThreadState)
+				{
+				case 7:
+					if (FileUpdateThreadResults == 1)
+					{
+						usbThreadState = byte.MaxValue;
+						Module1.DeviceFoundFlag = TryToFindHIDDeviceFromVIDPID() ? 1 : 0;
+						if (Module1.DeviceFoundFlag == 1)
+						{
+							DeviceAttached(1);
+						}
+					}
+					break;
+				case 0:
+					if (QueryThreadResults == 1)
+					{
+						usbThreadState = byte.MaxValue;
+						ShowDeviceStatus();
+					}
+					else if (QueryThreadResults == 2)
+					{
+						usbThreadState = byte.MaxValue;
+						listBox1.Items.Add("Device query failed.");
+					}
+					break;
+				case 1:
+					if (ProgramThreadResults != 0)
+					{
+						isAutoUpdate = false;
+						ReportAndRequery(ProgramThreadResults == 1, "Update");
+					}
+					break;
+				case 2:
+					if (ThreadResult != 0)
+					{
+						ReportAndRequery(ThreadResult == 1, manufactureRegionSN ? "Serial number write" : "Settings write");
+						ThreadResult = 0;
+					}
+					break;
+				case 6:
+					if (ResetThreadResults != 0)
+					{
+						ReportAndRequery(ResetThreadResults == 1, "Reset");
+					}
+					break;
+				case 128:
+					if (TestThreadResults != 0)
+					{
+						usbThreadState = byte.MaxValue;
+						listBox1.Items.Add((TestThreadResults == 1) ? "Device test passed" : $"Device test failed, result code {tempVal}");
+					}
+					break;
+				}
+			}
+			finally
+			{
+				inTimer = false;
+			}
+		}
+
+		private void ReportAndRequery([MarshalAs(UnmanagedType.U1)] bool succeeded, string action)
+		{
+			usbThreadState = byte.MaxValue;
+			if (succeeded)
+			{
+				GetDeviceStatus();
+				listBox1.Items.Add(action + " complete.");
+			}
+			else
+			{
+				listBox1.Items.Add(action + " failed.");
+				UpdateButtonStates(1);
+			}
+		}
+
+		private void ShowDeviceStatus()
+		{
+			listBox1.Items.Add($"Firmware Version: {Module1.FirmwareVersion / 100.0:F2}");
+			listBox1.Items.Add($"FPGA Version: {Module1.FpgaVersion / 100.0:F2}");
+			listBox1.Items.Add($"Web Version: {Module1.WebVersion / 100.0:F2}");
+			listBox1.Items.Add($"Ext Version: {Module1.ExtVersion / 100.0:F2}");
+			listBox1.Items.Add("Serial Number: " + serialNumberString);
+			progSigForPredicate = progSig;
+			VelderelDeviceInfo deviceInfo = DeviceInfoList.Find(IsInfoForConnectedDevice);
+			stickerTextString = (deviceInfo == null) ? "Unknown" : deviceInfo.stickerText;
+			UpdateButtonStates(1);
+			SetPrintButtonsEnabled(enable: true);
+			if (!autoUpdateComplete && deviceInfo != null && deviceInfo.autoUpdate != 0)
+			{
+				RunAutoUpdate(deviceInfo);
+			}
+			if (configuredForNewSerialTest && usbThreadState != 1)
+			{
+				RunTests();
+			}
+		}
+
+		/// <summary>
+		/// Takes the device's first file, firmware, FPGA, ext and web in that order, that is newer than
+		/// the device and on disk, and runs the update; with none newer the auto update is complete.
+		/// </summary>
+		private void RunAutoUpdate(VelderelDeviceInfo deviceInfo)
+		{
+			FileTypeUsb[] types = { FileTypeUsb.Primary, FileTypeUsb.LedMux, FileTypeUsb.PhysExpansion, FileTypeUsb.WebView };
+			ushort[] versions = { Module1.FirmwareVersion, Module1.FpgaVersion, Module1.ExtVersion, Module1.WebVersion };
+			for (int i = 0; i < types.Length; i++)
+			{
+				VelderelFileInfo file = deviceInfo.fileInfoForType(types[i]);
+				if (file != null && file.version > versions[i] && File.Exists(file.fullPath))
+				{
+					TakeUpdateFile(file.name, file.fullPath);
+					isAutoUpdate = true;
+					RunUpdate();
+					isAutoUpdate = usbThreadState == 1;
+					return;
+				}
+			}
+			autoUpdateComplete = true;
 		}
 	}
 }

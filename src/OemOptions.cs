@@ -42,7 +42,7 @@ namespace IxlaDor
             try
             {
                 InitializeComponent();
-                // The whole value is kept here, including bits 16-31, until GetVars overwrites it.
+                // The whole value is kept here, including bits 16-31, which GetVars keeps.
                 this.OemOptionBits = oemOptions;
 
                 cbOption1.Checked = ((oemOptions & 1) != 0);
@@ -73,15 +73,14 @@ namespace IxlaDor
         }
 
         /// <summary>
-        /// Rebuilds the word from the check boxes alone, so bits 16-31 always come back zero. For
-        /// example, 0x00010005 passed in with no box changed returns 0x5.
+        /// Rebuilds bits 0-15 from the check boxes and keeps bits 16-31 of the word it was given. For
+        /// example, 0x00010005 passed in with no box changed returns 0x00010005.
         /// </summary>
         public uint GetVars()
         {
 
-            // Assigns instead of OR-ing, which clears the value held before, including any upper
-            // bits.
-            OemOptionBits = (uint)(cbOption1.Checked == false ? 0 : 1);
+            // Keeps the upper bits held before and clears the sixteen that the boxes set.
+            OemOptionBits = (OemOptionBits & 0xFFFF0000u) | (uint)(cbOption1.Checked == false ? 0 : 1);
             OemOptionBits |= (uint)(cbOption2.Checked == false ? 0 : 2);
             OemOptionBits |= (uint)(cbOption3.Checked == false ? 0 : 4);
             OemOptionBits |= (uint)(cbOption4.Checked == false ? 0 : 8);

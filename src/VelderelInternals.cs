@@ -1,3 +1,4 @@
+global using FileTypeUsb = IxlaDor.FileType;
 using System;
 using System.Collections.Generic;
 using System.Security.Policy;
@@ -7,6 +8,27 @@ using System.Windows.Forms;
 using Timer = System.Timers.Timer;
 
 namespace IxlaDor {
+    // One enum under two names: VelderelFileInfo's (Primary, ...) and Form1's (FileTypeUsb.Firmware, ...).
+    // Its value is the type byte of the program-start report.
+    public enum FileType : byte {
+        None,
+        Primary,
+        LedMux,
+        PhysExpansion,
+        WebView,
+        Firmware = Primary,
+        Fpga = LedMux,
+        Bootloader = PhysExpansion,
+        WaveFile = WebView
+    }
+
+    public enum GaldavioSerialUpdateState {
+        Idle,
+        Writing,
+        Written,
+        Failed
+    }
+
     public class VelderelFileInfo: IDisposable{
         public string name;
         public string fullPath;

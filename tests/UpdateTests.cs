@@ -1,0 +1,77 @@
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace IxlaDor.Tests
+{
+    public class UpdateTests
+    {
+        private static string UpdateFile(Harness harness) => Path.Combine(harness.AppData, "USBUpdater", "ABCDE124main.p32");
+
+        [Fact]
+        public void OpeningANewerFileMakesTheUpdateReady()
+        {
+            using (Harness harness = new Harness().StartConnected())
+            {
+                harness.OnDialog = dialog =>
+                {
+                    foreach (Control control in dialog.Controls)
+                        if (control is ComboBox fileName)
+                            fileName.Text = UpdateFile(harness);
+                    Harness.Click(dialog, "Open");
+                };
+                harness.Click("btnOpen");
+                Assert.Equal("ABCDE124main.p32", harness.Get<ToolStripStatusLabel>("toolStripStatusLabel1").Text);
+                Assert.Equal("Update Ready", harness.Get<ToolStripStatusLabel>("toolStripStatusLabel2").Text);
+                Assert.True(harness.Get<Button>("btnUpdate").Enabled);
+            }
+        }
+
+        [Fact]
+        public void UpdatingProgramsTheFileAndQueriesAgain()
+        {
+            using (Harness harness = new Harness().StartConnected())
+            {
+                harness.Call("TakeUpdateFile", "ABCDE124main.p32", UpdateFile(harness));
+                harness.Click("btnUpdate");
+                harness.WaitForLine("Firmware Version: 1.24");
+                Assert.Contains("Update complete.", harness.Lines);
+                Assert.Equal("124", harness.DeviceValue("firmware"));
+                Assert.Equal("Up to date", harness.Get<ToolStripStatusLabel>("toolStripStatusLabel2").Text);
+            }
+        }
+
+        [Fact]
+        public void ADeviceMarkedForAutoUpdateIsOfferedTheNewerFile()
+        {
+            string versions = Harness.SampleVersions.Replace("stickerText", "autoUpdate=\"1\" stickerText");
+            using (Harness harness = new Harness(versions: versions))
+            {
+                string question = null;
+                harness.OnDialog = dialog =>
+                {
+                    question = question ?? dialog.Text;
+                    Harness.Click(dialog, "Yes");
+                };
+                harness.Start();
+                harness.WaitForDevice("firmware", "124");
+                harness.WaitForLine("Firmware Version: 1.24");
+                Assert.Equal("Firmware Update Available", question);
+                Assert.True(harness.Get<bool>("autoUpdateComplete"));
+                Assert.False(harness.Get<bool>("isAutoUpdate"));
+            }
+        }
+
+        [Fact]
+        public void AnEndTheDeviceRefusesFailsTheUpdate()
+        {
+            using (Harness harness = new Harness(Harness.SampleDevice + "losedata=1\n").StartConnected())
+            {
+                harness.Call("TakeUpdateFile", "ABCDE124main.p32", UpdateFile(harness));
+                harness.Click("btnUpdate");
+                harness.WaitForLine("Update failed.");
+                Assert.Equal("123", harness.DeviceValue("firmware"));
+            }
+        }
+    }
+}
