@@ -32,6 +32,7 @@ namespace IxlaDor.Tests
         public readonly Dictionary<string, byte[]> Served = new Dictionary<string, byte[]>();
         public Form1 Form;
         public Action<Form> OnDialog;
+        private Form answering;
         private readonly HttpListener listener = new HttpListener();
         private readonly System.Windows.Forms.Timer dialogTimer = new System.Windows.Forms.Timer { Interval = 50 };
 
@@ -57,9 +58,16 @@ namespace IxlaDor.Tests
             Environment.SetEnvironmentVariable("USB_STANDIN_DEVICE", DevicePath);
             dialogTimer.Tick += (sender, e) =>
             {
-                foreach (Form dialog in Application.OpenForms.Cast<Form>().ToList())
-                    if (dialog != Form && dialog.Visible && OnDialog != null)
-                        OnDialog(dialog);
+                // The answer runs after this tick, so that a dialog it opens in turn gets ticks too.
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form != Form && form.Visible);
+                if (dialog == null || dialog == answering || OnDialog == null)
+                    return;
+                answering = dialog;
+                dialog.BeginInvoke(new Action(() =>
+                {
+                    OnDialog(dialog);
+                    answering = null;
+                }));
             };
             dialogTimer.Start();
         }
