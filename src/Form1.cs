@@ -1749,17 +1749,22 @@ namespace IxlaDor
 				{
 					galdavioSerialChars = serialNumberForm.serialNumber;
 					Module1.SettingsCommand = (ushort)((!usCanadaSelected) ? 1 : 64);
-					UpdateButtonStates(0);
-					usbThreadState = 2;
-					if ((SettingsThread == null || !SettingsThread.IsAlive))
-					{
-						listBox1.Items.Clear();
-						enablePrint = true;
-						Thread settingsThread = new Thread(SettingsThreadStart);
-						SettingsThread = settingsThread;
-						settingsThread.Start();
-					}
+					StartSettingsThread();
 				}
+			}
+		}
+
+		private void StartSettingsThread()
+		{
+			UpdateButtonStates(0);
+			usbThreadState = 2;
+			if ((SettingsThread == null || !SettingsThread.IsAlive))
+			{
+				listBox1.Items.Clear();
+				enablePrint = true;
+				Thread settingsThread = new Thread(SettingsThreadStart);
+				SettingsThread = settingsThread;
+				settingsThread.Start();
 			}
 		}
 
@@ -1974,11 +1979,15 @@ namespace IxlaDor
 
 		/// <summary>
 		/// Writes one report to the device and reads its reply into the same array. True when the reply
-		/// echoes the command with status 0.
+		/// echoes the command with status 0; false when no device was found.
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SendReport(byte[] report)
 		{
+			if (Module1.DeviceInterfaceDetailData == IntPtr.Zero)
+			{
+				return false;
+			}
 			char* path = (char*)((IntPtr)Module1.DeviceInterfaceDetailData + 4);
 			void* writeHandle = Module1.CreateFileW(path, 1073741824u, 3u, null, 3u, 0u, null);
 			void* readHandle = Module1.CreateFileW(path, 2147483648u, 3u, null, 3u, 0u, null);
@@ -2143,16 +2152,7 @@ namespace IxlaDor
 				}
 				Module1.OemOptionWord = oemOptions.GetVars();
 			}
-			UpdateButtonStates(0);
-			usbThreadState = 2;
-			if ((SettingsThread == null || !SettingsThread.IsAlive))
-			{
-				listBox1.Items.Clear();
-				enablePrint = true;
-				Thread settingsThread = new Thread(SettingsThreadStart);
-				SettingsThread = settingsThread;
-				settingsThread.Start();
-			}
+			StartSettingsThread();
 		}
 
 		private unsafe void mnuCrashLog_Click(object sender, EventArgs e)

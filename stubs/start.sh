@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts the updater under Mono with the stand-ins: stubs/updates served on 127.0.0.1 as the update
 # server, a copy of stubs/device.ini as the plugged-in device, stubs/print as the print command.
-# Arguments are extra AppConfig.xml elements, for example '<PrintApp/>' or '<NewSerialTest/>'.
+# DEVICE_FILE names another device file to copy. Arguments are extra AppConfig.xml elements, for
+# example '<PrintApp/>' or '<NewSerialTest/>'.
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
 run=$(mktemp -d)
@@ -13,7 +14,7 @@ mkdir -p "$run/USBUpdater"
   printf '  %s\n' "$@"
   echo "</AppConfig>"
 } > "$run/USBUpdater/AppConfig.xml"
-cp "$here/device.ini" "$run/device.ini"
+cp "${DEVICE_FILE:-$here/device.ini}" "$run/device.ini"
 python3 -m http.server "$port" --bind 127.0.0.1 --directory "$here/updates" >/dev/null 2>&1 &
 server=$!
 trap 'kill $server' EXIT

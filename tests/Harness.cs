@@ -146,6 +146,14 @@ namespace IxlaDor.Tests
             return typeof(Form1).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Form, arguments);
         }
 
+        /// <summary>Takes the device away and sends the window WM_DEVICECHANGE, as Windows would.</summary>
+        public void Unplug()
+        {
+            File.Delete(DevicePath);
+            Message removal = Message.Create(Form.Handle, 537, (IntPtr)0x8004, IntPtr.Zero);
+            typeof(Form1).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Form, new object[] { removal });
+        }
+
         public void Click(string button) => Get<Button>(button).PerformClick();
 
         /// <summary>Clicks the button whose text (less any '&amp;') is the given one, anywhere in the form.</summary>

@@ -40,10 +40,7 @@ namespace IxlaDor.Tests
                 Assert.StartsWith("#[CT~~CD", silver);
                 Assert.Contains("^FT76,80^A0I,30,16^FB54,1,0,C^FH^FD000042^FS^FT166,107^A0I,30,16^FH^FDMODEL: SD-100^FS", silver);
                 Assert.Contains("^FT133,80^A0I,30,16^FH^FD1234567^FS", silver);
-                Message removal = Message.Create(harness.Form.Handle, 537, (IntPtr)0x8004, IntPtr.Zero);
-                File.Delete(harness.DevicePath);
-                typeof(Form1).GetMethod("WndProc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(harness.Form, new object[] { removal });
+                harness.Unplug();
                 Assert.False(harness.Get<Button>("btnPrint").Enabled);
             }
         }

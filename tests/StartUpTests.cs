@@ -48,12 +48,10 @@ namespace IxlaDor.Tests
         {
             using (Harness harness = new Harness().StartConnected())
             {
-                File.Delete(harness.DevicePath);
+                File.WriteAllText(harness.DevicePath, Harness.SampleDevice.Replace("pid=0001", "pid=0002"));
                 harness.Call("GetDeviceStatus");
                 harness.WaitForLine("Device query failed.");
-                Message removal = Message.Create(harness.Form.Handle, 537, (IntPtr)0x8004, IntPtr.Zero);
-                typeof(Form1).GetMethod("WndProc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(harness.Form, new object[] { removal });
+                harness.Unplug();
                 Assert.Equal(new[] { "Device removed" }, harness.Lines);
                 Assert.Equal(0, Module1.DeviceConnectedFlag);
             }
