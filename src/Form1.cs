@@ -2201,15 +2201,17 @@ namespace IxlaDor
 					}
 					break;
 				case 0:
-					if (QueryThreadResults == 1)
+					if (QueryThreadResults != 0)
 					{
 						usbThreadState = byte.MaxValue;
-						ShowDeviceStatus();
-					}
-					else if (QueryThreadResults == 2)
-					{
-						usbThreadState = byte.MaxValue;
-						listBox1.Items.Add("Device query failed.");
+						if (QueryThreadResults == 1)
+						{
+							ShowDeviceStatus();
+						}
+						else
+						{
+							listBox1.Items.Add("Device query failed.");
+						}
 					}
 					break;
 				case 1:
