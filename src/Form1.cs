@@ -870,7 +870,7 @@ namespace IxlaDor
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right));
 			this.tableLayoutPanel1.Size = new System.Drawing.Size(1016, 776);
-			this.tableLayoutPanel1.AutoSize = true;
+			this.tableLayoutPanel1.AutoSize = false;
 			this.tableLayoutPanel1.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
 			this.tableLayoutPanel1.BackColor = System.Drawing.SystemColors.Control;
 			this.tableLayoutPanel1.ColumnCount = 1;
@@ -976,7 +976,7 @@ namespace IxlaDor
 			this.printButtonsLayout.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
 			this.printButtonsLayout.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
 			this.printButtonsLayout.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
-			this.printButtonsLayout.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 20F));
+			this.printButtonsLayout.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
 			this.printButtonsLayout.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 20F));
 			this.printButtonsLayout.Controls.Add(this.btnROW, 4, 0);
 			this.printButtonsLayout.Controls.Add(this.btnUSA, 3, 0);

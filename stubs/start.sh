@@ -2,12 +2,14 @@
 # Starts the updater under Mono with the stand-ins: stubs/updates served on 127.0.0.1 as the update
 # server, a copy of stubs/device.ini as the plugged-in device, stubs/print as the print command.
 # DEVICE_FILE names another device file to copy. Arguments are extra AppConfig.xml elements, for
-# example '<PrintApp/>' or '<NewSerialTest/>'.
+# example '<PrintApp/>' or '<NewSerialTest/>'. Manufacturing mode reads the machine's own
+# versions2new.xml, so a copy of stubs/updates/versions2.xml is put there (other modes fetch over it).
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
 run=$(mktemp -d)
 port=${UPDATE_PORT:-8765}
 mkdir -p "$run/USBUpdater"
+cp "$here/updates/versions2.xml" "$run/USBUpdater/versions2new.xml"
 {
   echo "<AppConfig>"
   echo "  <UpdateServer url=\"http://127.0.0.1:$port/\"/>"

@@ -38,6 +38,7 @@ namespace IxlaDor.Tests
                     Control<TextBox>(dialog, "txtSerial").Text = "ABC1234567890";
                     Harness.Click(dialog, "OK");
                 };
+                Assert.Equal(harness.Get<Button>("btnUSA").Width, harness.Get<Button>("btnROW").Width);
                 harness.Click("btnROW");
                 harness.Click("btnSettings");
                 harness.WaitForDevice("serial", "ABC1234567890");

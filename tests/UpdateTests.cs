@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -6,6 +8,8 @@ namespace IxlaDor.Tests
 {
     public class UpdateTests
     {
+        private static readonly string AutoUpdateVersions = Harness.SampleVersions.Replace("stickerText", "autoUpdate=\"1\" stickerText");
+
         private static string UpdateFile(Harness harness) => Path.Combine(harness.AppData, "USBUpdater", "ABCDE124main.p32");
 
         [Fact]
@@ -24,6 +28,7 @@ namespace IxlaDor.Tests
                 Assert.Equal("ABCDE124main.p32", harness.Get<ToolStripStatusLabel>("toolStripStatusLabel1").Text);
                 Assert.Equal("Update Ready", harness.Get<ToolStripStatusLabel>("toolStripStatusLabel2").Text);
                 Assert.True(harness.Get<Button>("btnUpdate").Enabled);
+                Assert.True(harness.Get<TableLayoutPanel>("tableLayoutPanel1").Bottom <= harness.Get<StatusStrip>("statusStrip1").Top);
             }
         }
 
@@ -44,8 +49,7 @@ namespace IxlaDor.Tests
         [Fact]
         public void ADeviceMarkedForAutoUpdateIsOfferedTheNewerFile()
         {
-            string versions = Harness.SampleVersions.Replace("stickerText", "autoUpdate=\"1\" stickerText");
-            using (Harness harness = new Harness(versions: versions))
+            using (Harness harness = new Harness(versions: AutoUpdateVersions))
             {
                 string question = null;
                 harness.OnDialog = dialog =>
@@ -59,6 +63,25 @@ namespace IxlaDor.Tests
                 Assert.Equal("Firmware Update Available", question);
                 Assert.True(harness.Get<bool>("autoUpdateComplete"));
                 Assert.False(harness.Get<bool>("isAutoUpdate"));
+            }
+        }
+
+        [Fact]
+        public void ManufacturingModeTakesTheMachinesOwnVersionsFileAndProgramsAfterOk()
+        {
+            using (Harness harness = new Harness(appConfig: "<ManufacturerApp/>", versions: "<versions/>"))
+            {
+                File.WriteAllText(Path.Combine(harness.AppData, "USBUpdater", "versions2new.xml"), AutoUpdateVersions);
+                string notice = null;
+                harness.OnDialog = dialog =>
+                {
+                    notice = notice ?? dialog.Text;
+                    Harness.Click(dialog, "OK");
+                };
+                harness.Start();
+                harness.WaitForDevice("firmware", "124");
+                Assert.Equal("SD-100", harness.Get<List<VelderelDeviceInfo>>("DeviceInfoList").Single().stickerText);
+                Assert.Equal("Firmware", notice);
             }
         }
 
