@@ -108,10 +108,14 @@ namespace IxlaDor
                 base.Dispose(false);
             }
         }
-        private void WindUp()
+        private unsafe void WindUp()
         {
             if (components != null)
                 components.Dispose();
+            if (WriteHandleToMyDevice != (void*)-1)
+                GlobalMembersCrash.CloseHandle(WriteHandleToMyDevice);
+            if (ReadHandleToMyDevice != (void*)-1)
+                GlobalMembersCrash.CloseHandle(ReadHandleToMyDevice);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

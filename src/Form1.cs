@@ -392,6 +392,7 @@ namespace IxlaDor
 								else if (xmlTextReader.Name == "separators")
 								{
 									text3 = xmlTextReader.Value.Substring(0, 2);
+									text4 = xmlTextReader.Value.Substring(2, 2);
 								}
 								else if (xmlTextReader.Name == "x_align")
 								{
@@ -417,6 +418,7 @@ namespace IxlaDor
 						}
 					}
 				}
+				xmlTextReader.Close();
 			}
 		}
 
@@ -1174,7 +1176,7 @@ namespace IxlaDor
 							}
 						}
 					}
-					VelderelFileInfo fileInfo2 = new VelderelFileInfo(name, appDataPath + name);
+					VelderelFileInfo fileInfo2 = new VelderelFileInfo(name, appDataPath + Path.GetFileName(name));
 					if (flag)
 					{
 						velderelDeviceInfo.betas.Add(fileInfo2);
@@ -1221,6 +1223,7 @@ namespace IxlaDor
 					UpdatersByPlatform.Add(ixlaDorInfo.platform, ixlaDorInfo);
 				}
 			}
+			xmlTextReader.Close();
 			if (gotNewVersionInfo)
 			{
 				QueueStatusString("Files update complete.");
@@ -1377,10 +1380,12 @@ namespace IxlaDor
 					}
 					return;
 				}
-				Module1.CreateFileW((char*)((IntPtr)Module1.DeviceInterfaceDetailData + 4), 1073741824u, 3u, null, 3u, 0u, null);
+				void* testWrite = Module1.CreateFileW((char*)((IntPtr)Module1.DeviceInterfaceDetailData + 4), 1073741824u, 3u, null, 3u, 0u, null);
 				Module1.LastError_TestWrite = Module1.GetLastError();
-				Module1.CreateFileW((char*)((IntPtr)Module1.DeviceInterfaceDetailData + 4), 2147483648u, 3u, null, 3u, 0u, null);
+				void* testRead = Module1.CreateFileW((char*)((IntPtr)Module1.DeviceInterfaceDetailData + 4), 2147483648u, 3u, null, 3u, 0u, null);
 				Module1.LastError_TestRead = Module1.GetLastError();
+				Module1.CloseHandle(testWrite);
+				Module1.CloseHandle(testRead);
 				if (Module1.LastError_TestRead == 0 && Module1.LastError_TestWrite == 0)
 				{
 					DeviceAttached(1);
@@ -1803,6 +1808,10 @@ namespace IxlaDor
 
 		private void PrintLabel(string serialNumber, string stickerText, PrinterInfo printerInfo)
 		{
+			if (printerInfo == null)
+			{
+				return;
+			}
 			string text = serialNumber.Substring(0, 6);
 			string text2 = serialNumber.Substring(6, 1);
 			string text3 = serialNumber.Substring(7, 6);
@@ -1853,7 +1862,7 @@ namespace IxlaDor
 		{
 			if (useManufacturerVersions && from == "versions2.xml")
 			{
-				return true;
+				return File.Exists(to);
 			}
 			try
 			{

@@ -31,5 +31,8 @@ namespace IxlaDor
 
 		[DllImport("kernel32")]
 		public static extern int ReadFile(void* hFile, byte* lpBuffer, uint nNumberOfBytesToRead, uint* lpNumberOfBytesRead, void* lpOverlapped);
+
+		[DllImport("kernel32")]
+		public static extern int CloseHandle(void* hObject);
 	}
 }

@@ -8,7 +8,7 @@ namespace IxlaDor.Tests
     public class PrintTests
     {
         private const string Printers = "<PrintApp/><Printer type=\"White\" share_name=\"WhiteShare\" x_align=\"5\" y_align=\"7\"/>"
-            + "<Printer type=\"Silver\" share_name=\"SilverShare\" x_align=\"2\" y_align=\"3\" separators=\"#[\"/>";
+            + "<Printer type=\"Silver\" share_name=\"SilverShare\" x_align=\"2\" y_align=\"3\" separators=\"#[]#\"/>";
 
         private static string Labels(Harness harness)
         {

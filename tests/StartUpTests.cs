@@ -25,6 +25,17 @@ namespace IxlaDor.Tests
         }
 
         [Fact]
+        public void AListedFileIsSavedInTheUpdaterFolderWhateverPathItsNameHolds()
+        {
+            string versions = Harness.SampleVersions.Replace("\"ABCDE124main.p32", "\"../ABCDE124main.p32");
+            using (Harness harness = new Harness(device: null, versions: versions).Start())
+            {
+                Assert.True(File.Exists(Path.Combine(harness.AppData, "USBUpdater", "ABCDE124main.p32")));
+                Assert.False(File.Exists(Path.Combine(harness.AppData, "ABCDE124main.p32")));
+            }
+        }
+
+        [Fact]
         public void TheConnectedDeviceIsQueriedAndListed()
         {
             using (Harness harness = new Harness().StartConnected())

@@ -86,6 +86,19 @@ namespace IxlaDor.Tests
         }
 
         [Fact]
+        public void ManufacturingModeWithNoNewVersionsFileKeepsTheOldOne()
+        {
+            using (Harness harness = new Harness(device: null, appConfig: "<ManufacturerApp/>", versions: "<versions/>"))
+            {
+                string versions = Path.Combine(harness.AppData, "USBUpdater", "versions2.xml");
+                File.WriteAllText(versions, AutoUpdateVersions);
+                harness.Start();
+                Assert.Equal("SD-100", harness.Get<List<VelderelDeviceInfo>>("DeviceInfoList").Single().stickerText);
+                Assert.True(File.Exists(versions));
+            }
+        }
+
+        [Fact]
         public void AnEndTheDeviceRefusesFailsTheUpdate()
         {
             using (Harness harness = new Harness(Harness.SampleDevice + "losedata=1\n").StartConnected())
