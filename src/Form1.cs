@@ -359,7 +359,7 @@ namespace IxlaDor
 					}
 					else
 					{
-						if (!(xmlTextReader.Name == "Printer"))
+						if (xmlTextReader.Name != "Printer")
 						{
 							if (xmlTextReader.Name == "NewSerialTest")
 							{
@@ -371,36 +371,36 @@ namespace IxlaDor
 							}
 							continue;
 						}
-						string text = "";
-						string text2 = text;
-						string text3 = "${";
-						string text4 = "}$";
-						int num = 0;
-						int num2 = 0;
+						string type = "";
+						string shareName = "";
+						string separatorsBegin = "${";
+						string separatorsEnd = "}$";
+						int xAlign = 0;
+						int yAlign = 0;
 						if (xmlTextReader.MoveToNextAttribute())
 						{
 							while (true)
 							{
 								if (xmlTextReader.Name == "type")
 								{
-									text = xmlTextReader.Value;
+									type = xmlTextReader.Value;
 								}
 								else if (xmlTextReader.Name == "share_name")
 								{
-									text2 = xmlTextReader.Value;
+									shareName = xmlTextReader.Value;
 								}
 								else if (xmlTextReader.Name == "separators")
 								{
-									text3 = xmlTextReader.Value.Substring(0, 2);
-									text4 = xmlTextReader.Value.Substring(2, 2);
+									separatorsBegin = xmlTextReader.Value.Substring(0, 2);
+									separatorsEnd = xmlTextReader.Value.Substring(2, 2);
 								}
 								else if (xmlTextReader.Name == "x_align")
 								{
-									num = Convert.ToInt32(xmlTextReader.Value);
+									xAlign = Convert.ToInt32(xmlTextReader.Value);
 								}
 								else if (xmlTextReader.Name == "y_align")
 								{
-									num2 = Convert.ToInt32(xmlTextReader.Value);
+									yAlign = Convert.ToInt32(xmlTextReader.Value);
 								}
 								if (!xmlTextReader.MoveToNextAttribute())
 								{
@@ -408,13 +408,13 @@ namespace IxlaDor
 								}
 							}
 						}
-						if (text == "White")
+						if (type == "White")
 						{
-							whitePrinter = new PrinterInfo(text, text2, text3, text4, num, num2);
+							whitePrinter = new PrinterInfo(type, shareName, separatorsBegin, separatorsEnd, xAlign, yAlign);
 						}
-						else if (text == "Silver")
+						else if (type == "Silver")
 						{
-							silverPrinter = new PrinterInfo(text, text2, text3, text4, num, num2);
+							silverPrinter = new PrinterInfo(type, shareName, separatorsBegin, separatorsEnd, xAlign, yAlign);
 						}
 					}
 				}
