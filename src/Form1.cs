@@ -1276,10 +1276,10 @@ namespace IxlaDor
 
 		private void RunUpdate()
 		{
-			if (fileInfo.type == FileTypeUsb.Fpga && Module1.ProductType == 7 && (ushort)(Module1.FirmwareVersion - 420) <= 6u)
+			if (fileInfo.type == FileTypeUsb.Fpga && Module1.ProductType == 7 && Module1.FirmwareVersion >= 420 && Module1.FirmwareVersion <= 426)
 			{
-				string text = $"Programming FPGA code into a Wave running firmware version {Module1.FirmwareVersion / 100.0:F2} can cause loss of EEPROM contents. Proceed with update?";
-				if (MessageBox.Show(this, text, "Possible Problem Detected", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
+				string warning = $"Programming FPGA code into a Wave running firmware version {Module1.FirmwareVersion / 100.0:F2} can cause loss of EEPROM contents. Proceed with update?";
+				if (MessageBox.Show(this, warning, "Possible Problem Detected", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
 				{
 					return;
 				}
@@ -1306,37 +1306,37 @@ namespace IxlaDor
 					typeName = "unknown file";
 					break;
 				}
-				string text2;
-				string text3;
+				string message;
+				string caption;
 				if (isAutoUpdate)
 				{
-					string text4 = $"{(double)fileInfo.version / 100.0:F2}";
+					string versionText = $"{fileInfo.version / 100.0:F2}";
 					if (configuredForManufacture)
 					{
-						text2 = "Will program " + typeName + " version " + text4;
-						text3 = typeName;
+						message = "Will program " + typeName + " version " + versionText;
+						caption = typeName;
 					}
 					else
 					{
-						text2 = "Update " + typeName + " to version " + text4 + "?";
-						text3 = typeName + " Update Available";
+						message = "Update " + typeName + " to version " + versionText + "?";
+						caption = typeName + " Update Available";
 					}
 				}
 				else if (progChanging)
 				{
-					text2 = "Are you Sure you wish to change the program?\nSerial Number will be lost!";
-					text3 = "Program Change";
+					message = "Are you Sure you wish to change the program?\nSerial Number will be lost!";
+					caption = "Program Change";
 				}
 				else
 				{
-					text2 = "Are you Sure you wish to backdate or reload the program?";
-					text3 = "Program Backdate";
+					message = "Are you Sure you wish to backdate or reload the program?";
+					caption = "Program Backdate";
 				}
 				if (isAutoUpdate && configuredForManufacture)
 				{
-					MessageBox.Show(text2, text3);
+					MessageBox.Show(message, caption);
 				}
-				else if (MessageBox.Show(this, text2, text3, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
+				else if (MessageBox.Show(this, message, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
 				{
 					return;
 				}
