@@ -1812,47 +1812,38 @@ namespace IxlaDor
 			{
 				return;
 			}
-			string text = serialNumber.Substring(0, 6);
-			string text2 = serialNumber.Substring(6, 1);
-			string text3 = serialNumber.Substring(7, 6);
-			string text4 = "";
+			string serialStart = serialNumber.Substring(0, 6);
+			string serialMiddle = serialNumber.Substring(6, 1);
+			string serialEnd = serialNumber.Substring(7, 6);
+			string label = "";
 			if (printerInfo.type == "Silver")
 			{
-				text4 = printerInfo.separatorsBegin;
-				string text5 = text4;
-				text4 = text5 + "CT~~CD,~CC^~CT~\n^XA~TA000~JSN^LT0^MNW^MTT^PON^PMN^LH0,0^JMA^PR2,2~SD30^JUS^LRN^CI0^XZ^XA\n^MMT\n^PW190\n^LL0112\n^LS0\n";
-				text5 = text4;
-				text4 = text5 + $"^FT{printerInfo.xAlign + 74},{printerInfo.yAlign + 77}^A0I,30,16^FB54,1,0,C^FH^FD{text3}^FS^FT{printerInfo.xAlign + 164},{printerInfo.yAlign + 104}^A0I,30,16^FH^FDMODEL: {stickerText}^FS^FT{printerInfo.xAlign + 164},{printerInfo.yAlign + 77}^A0I,30,16^FH^FDS/N:  ^FS^FT{printerInfo.xAlign + 131},{printerInfo.yAlign + 77}^A0I,30,16^FH^FD{text}{text2}^FS\n";
-				text5 = text4;
-				text4 = text5 + "^PQ1,0,1,Y^XZ";
-				text5 = text4;
-				text4 = text5 + printerInfo.separatorsEnd;
+				label = printerInfo.separatorsBegin;
+				label += "CT~~CD,~CC^~CT~\n^XA~TA000~JSN^LT0^MNW^MTT^PON^PMN^LH0,0^JMA^PR2,2~SD30^JUS^LRN^CI0^XZ^XA\n^MMT\n^PW190\n^LL0112\n^LS0\n";
+				label += $"^FT{printerInfo.xAlign + 74},{printerInfo.yAlign + 77}^A0I,30,16^FB54,1,0,C^FH^FD{serialEnd}^FS^FT{printerInfo.xAlign + 164},{printerInfo.yAlign + 104}^A0I,30,16^FH^FDMODEL: {stickerText}^FS^FT{printerInfo.xAlign + 164},{printerInfo.yAlign + 77}^A0I,30,16^FH^FDS/N:  ^FS^FT{printerInfo.xAlign + 131},{printerInfo.yAlign + 77}^A0I,30,16^FH^FD{serialStart}{serialMiddle}^FS\n";
+				label += "^PQ1,0,1,Y^XZ";
+				label += printerInfo.separatorsEnd;
 			}
 			else if (printerInfo.type == "White")
 			{
-				text4 = printerInfo.separatorsBegin;
-				string text5 = text4;
-				text4 = text5 + "CT~~CD,~CC^~CT~\n^XA~TA000~JSN^LT0^MNW^MTT^PON^PMN^LH0, 0 ^ JMA^PR2, 2~SD23^JUS^LRN^CI0^XZ^XA\n^MMT\n^PW295\n^LL0201\n^LS-10\n";
-				text5 = text4;
-				text4 = text5 + $"^BY2,3,133^FT{printerInfo.xAlign + 281},{printerInfo.yAlign + 44}^BCI,,Y,N^FD>;{text}>6{text2}>5{text3}^FS\n";
-				text5 = text4;
-				text4 = text5 + "^PQ1, 0, 1, Y^XZ";
-				text5 = text4;
-				text4 = text5 + printerInfo.separatorsEnd;
+				label = printerInfo.separatorsBegin;
+				label += "CT~~CD,~CC^~CT~\n^XA~TA000~JSN^LT0^MNW^MTT^PON^PMN^LH0, 0 ^ JMA^PR2, 2~SD23^JUS^LRN^CI0^XZ^XA\n^MMT\n^PW295\n^LL0201\n^LS-10\n";
+				label += $"^BY2,3,133^FT{printerInfo.xAlign + 281},{printerInfo.yAlign + 44}^BCI,,Y,N^FD>;{serialStart}>6{serialMiddle}>5{serialEnd}^FS\n";
+				label += "^PQ1, 0, 1, Y^XZ";
+				label += printerInfo.separatorsEnd;
 			}
-			if (!(text4 == ""))
+			if (label != "")
 			{
-				string text6 = appDataPath + "print.tmp";
-				File.WriteAllText(text6, text4);
+				string printFile = appDataPath + "print.tmp";
+				File.WriteAllText(printFile, label);
 				Process process = new Process();
 				process.StartInfo.FileName = "print";
 				process.StartInfo.UseShellExecute = false;
 				process.StartInfo.RedirectStandardOutput = true;
-				process.StartInfo.Arguments = $"/d:\\\\localhost\\{printerInfo.shareName} \"{text6}\"";
+				process.StartInfo.Arguments = $"/d:\\\\localhost\\{printerInfo.shareName} \"{printFile}\"";
 				process.Start();
 				process.StandardOutput.ReadToEnd();
 				process.WaitForExit();
-				_ = process.ExitCode;
 				process.Close();
 			}
 		}
