@@ -281,10 +281,9 @@ namespace IxlaDor
 
         private void DisposeComponents()
 		{
-			IContainer container = components;
-			if (container != null)
+			if (components != null)
 			{
-				container.Dispose();
+				components.Dispose();
 			}
 		}
 
@@ -446,17 +445,15 @@ namespace IxlaDor
             useManufacturerVersions = printAppType == "Manufacturer" || configuredForManufacture;
             if (new DirectoryInfo(localDataPath).Exists)
 			{
-				IWin32Window owner = this;
-				if (MessageBox.Show(owner, "This machine has one or more test update files installed locally. Should the updater use these files?", "Test Files Available", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+				if (MessageBox.Show(this, "This machine has one or more test update files installed locally. Should the updater use these files?", "Test Files Available", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
 				{
 					useLocalTestFiles = true;
 				}
 			}
 			RegisterForDeviceNotifications();
 			FileUpdateThreadResults = 0;
-			Thread fileUpdateThread = new Thread(FileUpdateThreadStart);
-			FileUpdateThread = fileUpdateThread;
-			fileUpdateThread.Start();
+			FileUpdateThread = new Thread(FileUpdateThreadStart);
+			FileUpdateThread.Start();
 			tmr_ThreadStatus.Enabled = true;
 			tmr_ThreadStatus.Start();
 		}
@@ -1081,12 +1078,11 @@ namespace IxlaDor
 			listBox1.Items.Clear();
 			usbThreadState = 0;
 			QueryThreadResults = 0;
-			if ((QueryThread == null || !QueryThread.IsAlive))
+			if (QueryThread == null || !QueryThread.IsAlive)
 			{
 				enablePrint = true;
-				Thread queryThread = new Thread(QueryThreadStart);
-				QueryThread = queryThread;
-				queryThread.Start();
+				QueryThread = new Thread(QueryThreadStart);
+				QueryThread.Start();
 			}
 		}
 
@@ -1189,7 +1185,7 @@ namespace IxlaDor
 				}
 				else
 				{
-					if (!(xmlTextReader.Name == "updater"))
+					if (xmlTextReader.Name != "updater")
 					{
 						continue;
 					}
@@ -1264,9 +1260,8 @@ namespace IxlaDor
 		{
 			usbThreadState = 128;
 			TestThreadResults = 0;
-			Thread testThread = new Thread(TestThreadStart);
-			TestThread = testThread;
-			testThread.Start();
+			TestThread = new Thread(TestThreadStart);
+			TestThread.Start();
 		}
 
 		private void btnUpdate_Click(object sender, EventArgs e)
@@ -1344,16 +1339,15 @@ namespace IxlaDor
 			UpdateButtonStates(0);
 			usbThreadState = 1;
 			ProgramThreadResults = 0;
-			if ((ProgramThread == null || !ProgramThread.IsAlive))
+			if (ProgramThread == null || !ProgramThread.IsAlive)
 			{
 				if (!configuredForManufacture)
 				{
 					listBox1.Items.Clear();
 				}
 				enablePrint = true;
-				Thread programThread = new Thread(ProgramThreadStart);
-				ProgramThread = programThread;
-				programThread.Start();
+				ProgramThread = new Thread(ProgramThreadStart);
+				ProgramThread.Start();
 			}
 		}
 
@@ -1368,9 +1362,8 @@ namespace IxlaDor
 
 		private unsafe void MyCallBackOnWM_DEVICECHANGE(ref Message m)
 		{
-			int num = TryToFindHIDDeviceFromVIDPID() ? 1 : 0;
-			Module1.DeviceFoundFlag = num;
-			if (num == 1)
+			Module1.DeviceFoundFlag = TryToFindHIDDeviceFromVIDPID() ? 1 : 0;
+			if (Module1.DeviceFoundFlag == 1)
 			{
 				if (Module1.DeviceConnectedFlag == 1)
 				{
@@ -1449,12 +1442,11 @@ namespace IxlaDor
 			unlockStatus = false;
 			usbThreadState = 6;
 			ResetThreadResults = 0;
-			if ((ResetThread == null || !ResetThread.IsAlive))
+			if (ResetThread == null || !ResetThread.IsAlive)
 			{
 				enablePrint = true;
-				Thread resetThread = new Thread(ResetThreadStart);
-				ResetThread = resetThread;
-				resetThread.Start();
+				ResetThread = new Thread(ResetThreadStart);
+				ResetThread.Start();
 			}
 		}
 
@@ -1508,20 +1500,18 @@ namespace IxlaDor
 			btnDFU.Visible = passLevel >= 1 && bootVersion >= 3;
 			btnTuneVcxo.Visible = passLevel >= 4 && bootVersion >= 3;
 			btnTuneRf.Visible = passLevel >= 4 && bootVersion >= 3;
-			int num;
 			if (vcxoIsSelected)
 			{
-				num = 129;
+				Module1.WhichTune = 129;
 			}
 			else if (rfIsSelected)
 			{
-				num = 130;
+				Module1.WhichTune = 130;
 			}
 			else
 			{
-				num = 0;
+				Module1.WhichTune = 0;
 			}
-			Module1.WhichTune = (byte)num;
 			bool visible = passLevel >= 4 && bootVersion >= 3 && Module1.WhichTune != 0;
 			tuneTable.Visible = visible;
 			trackTuneValue.Visible = visible;
@@ -1622,12 +1612,9 @@ namespace IxlaDor
 				mnuChangeSettings.Enabled = false;
 				toolStripStatusLabel2.Text = "";
 			}
-			Color backColor = (btnUpdate.Enabled ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142));
-			btnUpdate.BackColor = backColor;
-			backColor = (btnSettings.Enabled ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142));
-			btnSettings.BackColor = backColor;
-			backColor = (btnReset.Enabled ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142));
-			btnReset.BackColor = backColor;
+			btnUpdate.BackColor = btnUpdate.Enabled ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142);
+			btnSettings.BackColor = btnSettings.Enabled ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142);
+			btnReset.BackColor = btnReset.Enabled ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142);
 		}
 
 		private void btnTuneVcxo_Click(object sender, EventArgs e)
@@ -1686,13 +1673,11 @@ namespace IxlaDor
 		{
 			if (Module1.WhichTune == 129)
 			{
-				int num = Module1.VcxoIndex - 1;
-				Module1.VcxoIndex = (ushort)num;
+				Module1.VcxoIndex--;
 			}
 			else if (Module1.WhichTune == 130)
 			{
-				int num = Module1.RfIndex - 1;
-				Module1.RfIndex = (byte)num;
+				Module1.RfIndex--;
 			}
 			UpdateButtonStates(1);
 			TuneChanged(save: false);
@@ -1702,13 +1687,11 @@ namespace IxlaDor
 		{
 			if (Module1.WhichTune == 129)
 			{
-				int num = Module1.VcxoIndex + 1;
-				Module1.VcxoIndex = (ushort)num;
+				Module1.VcxoIndex++;
 			}
 			else if (Module1.WhichTune == 130)
 			{
-				int num = Module1.RfIndex + 1;
-				Module1.RfIndex = (byte)num;
+				Module1.RfIndex++;
 			}
 			UpdateButtonStates(1);
 			TuneChanged(save: false);
@@ -1725,13 +1708,12 @@ namespace IxlaDor
 			{
 				Module1.LastTuneValue = Module1.TuneValue;
 				Module1.LastTuneSelection = Module1.WhichTune;
-				Module1.UsbCommand = ((!save) ? ((ushort)51728) : ((ushort)51739));
+				Module1.UsbCommand = (ushort)(save ? 51739 : 51728);
 				usbThreadState = 3;
-				if ((TuneThread == null || !TuneThread.IsAlive))
+				if (TuneThread == null || !TuneThread.IsAlive)
 				{
-					Thread tuneThread = new Thread(TuneThreadStart);
-					TuneThread = tuneThread;
-					tuneThread.Start();
+					TuneThread = new Thread(TuneThreadStart);
+					TuneThread.Start();
 				}
 			}
 		}
@@ -1753,7 +1735,7 @@ namespace IxlaDor
 				if (serialNumberForm.ShowDialog(this) == DialogResult.OK)
 				{
 					galdavioSerialChars = serialNumberForm.serialNumber;
-					Module1.SettingsCommand = (ushort)((!usCanadaSelected) ? 1 : 64);
+					Module1.SettingsCommand = (ushort)(usCanadaSelected ? 64 : 1);
 					StartSettingsThread();
 				}
 			}
@@ -1763,13 +1745,12 @@ namespace IxlaDor
 		{
 			UpdateButtonStates(0);
 			usbThreadState = 2;
-			if ((SettingsThread == null || !SettingsThread.IsAlive))
+			if (SettingsThread == null || !SettingsThread.IsAlive)
 			{
 				listBox1.Items.Clear();
 				enablePrint = true;
-				Thread settingsThread = new Thread(SettingsThreadStart);
-				SettingsThread = settingsThread;
-				settingsThread.Start();
+				SettingsThread = new Thread(SettingsThreadStart);
+				SettingsThread.Start();
 			}
 		}
 
@@ -1802,8 +1783,7 @@ namespace IxlaDor
 		private void SetPrintButtonsEnabled([MarshalAs(UnmanagedType.U1)] bool enable)
 		{
 			btnPrint.Enabled = enable;
-			Color backColor = (enable ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142));
-			btnPrint.BackColor = backColor;
+			btnPrint.BackColor = enable ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142);
 		}
 
 		private void PrintLabel(string serialNumber, string stickerText, PrinterInfo printerInfo)
