@@ -1612,9 +1612,9 @@ namespace IxlaDor
 				mnuChangeSettings.Enabled = false;
 				toolStripStatusLabel2.Text = "";
 			}
-			btnUpdate.BackColor = btnUpdate.Enabled ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142);
-			btnSettings.BackColor = btnSettings.Enabled ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142);
-			btnReset.BackColor = btnReset.Enabled ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142);
+			btnUpdate.BackColor = btnUpdate.Enabled ? Color.FromArgb(77, 78, 83) : Color.FromArgb(142, 142, 142);
+			btnSettings.BackColor = btnSettings.Enabled ? Color.FromArgb(77, 78, 83) : Color.FromArgb(142, 142, 142);
+			btnReset.BackColor = btnReset.Enabled ? Color.FromArgb(77, 78, 83) : Color.FromArgb(142, 142, 142);
 		}
 
 		private void btnTuneVcxo_Click(object sender, EventArgs e)
@@ -1759,11 +1759,11 @@ namespace IxlaDor
 			vcxoIsSelected = selected;
 			if (selected)
 			{
-				btnTuneVcxo.BackColor = Color.FromArgb(byte.MaxValue, 102, 189, 41);
+				btnTuneVcxo.BackColor = Color.FromArgb(102, 189, 41);
 			}
 			else
 			{
-				btnTuneVcxo.BackColor = Color.FromArgb(byte.MaxValue, 77, 78, 83);
+				btnTuneVcxo.BackColor = Color.FromArgb(77, 78, 83);
 			}
 		}
 
@@ -1772,18 +1772,18 @@ namespace IxlaDor
 			rfIsSelected = selected;
 			if (selected)
 			{
-				btnTuneRf.BackColor = Color.FromArgb(byte.MaxValue, 102, 189, 41);
+				btnTuneRf.BackColor = Color.FromArgb(102, 189, 41);
 			}
 			else
 			{
-				btnTuneRf.BackColor = Color.FromArgb(byte.MaxValue, 77, 78, 83);
+				btnTuneRf.BackColor = Color.FromArgb(77, 78, 83);
 			}
 		}
 
 		private void SetPrintButtonsEnabled([MarshalAs(UnmanagedType.U1)] bool enable)
 		{
 			btnPrint.Enabled = enable;
-			btnPrint.BackColor = enable ? Color.FromArgb(byte.MaxValue, 77, 78, 83) : Color.FromArgb(byte.MaxValue, 142, 142, 142);
+			btnPrint.BackColor = enable ? Color.FromArgb(77, 78, 83) : Color.FromArgb(142, 142, 142);
 		}
 
 		private void PrintLabel(string serialNumber, string stickerText, PrinterInfo printerInfo)
@@ -1892,7 +1892,7 @@ namespace IxlaDor
 
 		private void btnUSA_Click(object sender, EventArgs e)
 		{
-			btnUSA.BackColor = Color.FromArgb(byte.MaxValue, 20, 20);
+			btnUSA.BackColor = Color.FromArgb(255, 20, 20);
 			btnROW.BackColor = Color.FromArgb(200, 200, 200);
 			usCanadaSelected = true;
 		}
@@ -1900,7 +1900,7 @@ namespace IxlaDor
 		private void btnROW_Click(object sender, EventArgs e)
 		{
 			btnUSA.BackColor = Color.FromArgb(200, 200, 200);
-			btnROW.BackColor = Color.FromArgb(byte.MaxValue, 20, 20);
+			btnROW.BackColor = Color.FromArgb(255, 20, 20);
 			usCanadaSelected = false;
 		}
 
