@@ -1373,9 +1373,9 @@ namespace IxlaDor
 					}
 					return;
 				}
-				void* testWrite = Module1.CreateFileW((char*)((IntPtr)Module1.DeviceInterfaceDetailData + 4), 1073741824u, 3u, null, 3u, 0u, null);
+				void* testWrite = Module1.CreateFileW((char*)(Module1.DeviceInterfaceDetailData + 4), GlobalMembersCrash.GENERIC_WRITE, GlobalMembersCrash.FILE_SHARE_READ | GlobalMembersCrash.FILE_SHARE_WRITE, null, GlobalMembersCrash.OPEN_EXISTING, 0u, null);
 				Module1.LastError_TestWrite = Module1.GetLastError();
-				void* testRead = Module1.CreateFileW((char*)((IntPtr)Module1.DeviceInterfaceDetailData + 4), 2147483648u, 3u, null, 3u, 0u, null);
+				void* testRead = Module1.CreateFileW((char*)(Module1.DeviceInterfaceDetailData + 4), GlobalMembersCrash.GENERIC_READ, GlobalMembersCrash.FILE_SHARE_READ | GlobalMembersCrash.FILE_SHARE_WRITE, null, GlobalMembersCrash.OPEN_EXISTING, 0u, null);
 				Module1.LastError_TestRead = Module1.GetLastError();
 				Module1.CloseHandle(testWrite);
 				Module1.CloseHandle(testRead);
@@ -1968,9 +1968,9 @@ namespace IxlaDor
 			{
 				return false;
 			}
-			char* path = (char*)((IntPtr)Module1.DeviceInterfaceDetailData + 4);
-			void* writeHandle = Module1.CreateFileW(path, 1073741824u, 3u, null, 3u, 0u, null);
-			void* readHandle = Module1.CreateFileW(path, 2147483648u, 3u, null, 3u, 0u, null);
+			char* path = (char*)(Module1.DeviceInterfaceDetailData + 4);
+			void* writeHandle = Module1.CreateFileW(path, GlobalMembersCrash.GENERIC_WRITE, GlobalMembersCrash.FILE_SHARE_READ | GlobalMembersCrash.FILE_SHARE_WRITE, null, GlobalMembersCrash.OPEN_EXISTING, 0u, null);
+			void* readHandle = Module1.CreateFileW(path, GlobalMembersCrash.GENERIC_READ, GlobalMembersCrash.FILE_SHARE_READ | GlobalMembersCrash.FILE_SHARE_WRITE, null, GlobalMembersCrash.OPEN_EXISTING, 0u, null);
 			ushort command = BitConverter.ToUInt16(report, 1);
 			uint count = 0u;
 			bool good;
@@ -2137,7 +2137,7 @@ namespace IxlaDor
 
 		private unsafe void mnuCrashLog_Click(object sender, EventArgs e)
 		{
-			char* path = (Module1.DeviceInterfaceDetailData == IntPtr.Zero) ? null : ((char*)((IntPtr)Module1.DeviceInterfaceDetailData + 4));
+			char* path = (Module1.DeviceInterfaceDetailData == IntPtr.Zero) ? null : ((char*)(Module1.DeviceInterfaceDetailData + 4));
 			using (CrashLog crashLog = new CrashLog(path))
 			{
 				crashLog.ShowDialog(this);
