@@ -66,7 +66,7 @@ namespace IxlaDor
 
 		private int passLevel;
 
-		private int tempVal;
+		private int testResultCode;
 
 		private bool backDating;
 
@@ -1090,10 +1090,10 @@ namespace IxlaDor
 		{
 			if (getRemoteFile("versions2.xml", appDataPath + "versions2new.xml"))
 			{
-				FileInfo fileInfo = new FileInfo(appDataPath + "versions2.xml");
-				if (fileInfo.Exists)
+				FileInfo oldVersions = new FileInfo(appDataPath + "versions2.xml");
+				if (oldVersions.Exists)
 				{
-					fileInfo.Delete();
+					oldVersions.Delete();
 				}
 				new FileInfo(appDataPath + "versions2new.xml").CopyTo(appDataPath + "versions2.xml");
 				gotNewVersionInfo = true;
@@ -1157,7 +1157,7 @@ namespace IxlaDor
 				else if (xmlTextReader.Name == "file" || xmlTextReader.Name == "beta")
 				{
 					string name = null;
-					bool flag = xmlTextReader.Name == "beta";
+					bool isBeta = xmlTextReader.Name == "beta";
 					if (xmlTextReader.MoveToNextAttribute())
 					{
 						while (true)
@@ -1172,16 +1172,16 @@ namespace IxlaDor
 							}
 						}
 					}
-					VelderelFileInfo fileInfo2 = new VelderelFileInfo(name, appDataPath + Path.GetFileName(name));
-					if (flag)
+					VelderelFileInfo listedFile = new VelderelFileInfo(name, appDataPath + Path.GetFileName(name));
+					if (isBeta)
 					{
-						velderelDeviceInfo.betas.Add(fileInfo2);
+						velderelDeviceInfo.betas.Add(listedFile);
 					}
 					else
 					{
-						velderelDeviceInfo.files.Add(fileInfo2);
+						velderelDeviceInfo.files.Add(listedFile);
 					}
-					FetchUpdateFileIfNotPresent(fileInfo2);
+					FetchUpdateFileIfNotPresent(listedFile);
 				}
 				else
 				{
@@ -1839,15 +1839,15 @@ namespace IxlaDor
 			{
 				if (useLocalTestFiles)
 				{
-					FileInfo fileInfo = new FileInfo(localDataPath + from);
-					if (fileInfo.Exists)
+					FileInfo testFile = new FileInfo(localDataPath + from);
+					if (testFile.Exists)
 					{
-						FileInfo fileInfo2 = new FileInfo(to);
-						if (fileInfo2.Exists)
+						FileInfo target = new FileInfo(to);
+						if (target.Exists)
 						{
-							fileInfo2.Delete();
+							target.Delete();
 						}
-						fileInfo.CopyTo(to);
+						testFile.CopyTo(to);
 						return true;
 					}
 				}
@@ -1858,9 +1858,9 @@ namespace IxlaDor
 			}
 			catch (Exception ex)
 			{
-				for (Exception ex2 = ex; ex2 != null; ex2 = ex2.InnerException)
+				for (Exception cause = ex; cause != null; cause = cause.InnerException)
 				{
-					QueueStatusString("Exception: " + ex2.Message);
+					QueueStatusString("Exception: " + cause.Message);
 				}
 				return false;
 			}
@@ -2079,7 +2079,7 @@ namespace IxlaDor
 		{
 			byte[] report = NewReport(51721);
 			bool good = SendReport(report);
-			tempVal = report[4];
+			testResultCode = report[4];
 			TestThreadResults = (byte)((good && report[4] == 0) ? 1 : 2);
 		}
 
@@ -2218,7 +2218,7 @@ namespace IxlaDor
 					if (TestThreadResults != 0)
 					{
 						usbThreadState = byte.MaxValue;
-						listBox1.Items.Add((TestThreadResults == 1) ? "Device test passed" : $"Device test failed, result code {tempVal}");
+						listBox1.Items.Add((TestThreadResults == 1) ? "Device test passed" : $"Device test failed, result code {testResultCode}");
 					}
 					break;
 				}
