@@ -1471,22 +1471,22 @@ namespace IxlaDor
 
 		private uint StringToHex(string s)
 		{
-			uint num = 0u;
-			uint num2 = 1u;
-			byte b = 0;
+			uint value = 0u;
+			uint placeValue = 1u;
+			byte index = 0;
 			if (0 < s.Length)
 			{
 				do
 				{
-					char c = s[s.Length - b - 1];
-					c = (((ushort)(c - 65) <= 5u) ? ((char)(c - 55)) : (((ushort)(c - 97) <= 5u) ? ((char)(c - 87)) : ((char)(c - 48))));
-					num = (uint)((int)c * (int)num2) + num;
-					num2 *= 16u;
-					b++;
+					char digit = s[s.Length - index - 1];
+					digit = (digit >= 'A' && digit <= 'F') ? (char)(digit - 'A' + 10) : (digit >= 'a' && digit <= 'f') ? (char)(digit - 'a' + 10) : (char)(digit - '0');
+					value += digit * placeValue;
+					placeValue *= 16u;
+					index++;
 				}
-				while (b < s.Length);
+				while (index < s.Length);
 			}
-			return num;
+			return value;
 		}
 
 		private void Form1_SizeChanged(object sender, EventArgs e)
