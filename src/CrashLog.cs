@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Threading;
 
@@ -118,7 +117,6 @@ namespace IxlaDor
                 GlobalMembersCrash.CloseHandle(ReadHandleToMyDevice);
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool GetCrashLog(byte type, byte idx)
         {
             bool status;    // return status

@@ -261,7 +261,7 @@ namespace IxlaDor
 		}
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -1450,7 +1450,6 @@ namespace IxlaDor
 			}
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		private static bool IsInfoForConnectedDevice(VelderelDeviceInfo deviceInfo)
 		{
 			return deviceInfo.sig == progSigForPredicate;
@@ -1702,7 +1701,7 @@ namespace IxlaDor
 			TuneChanged(save: true);
 		}
 
-		private void TuneChanged([MarshalAs(UnmanagedType.U1)] bool save)
+		private void TuneChanged(bool save)
 		{
 			if (save || Module1.LastTuneSelection != Module1.WhichTune || Module1.LastTuneValue != Module1.TuneValue)
 			{
@@ -1754,7 +1753,7 @@ namespace IxlaDor
 			}
 		}
 
-		private void vcxoSetSelected([MarshalAs(UnmanagedType.U1)] bool selected)
+		private void vcxoSetSelected(bool selected)
 		{
 			vcxoIsSelected = selected;
 			if (selected)
@@ -1767,7 +1766,7 @@ namespace IxlaDor
 			}
 		}
 
-		private void rfSetSelected([MarshalAs(UnmanagedType.U1)] bool selected)
+		private void rfSetSelected(bool selected)
 		{
 			rfIsSelected = selected;
 			if (selected)
@@ -1780,7 +1779,7 @@ namespace IxlaDor
 			}
 		}
 
-		private void SetPrintButtonsEnabled([MarshalAs(UnmanagedType.U1)] bool enable)
+		private void SetPrintButtonsEnabled(bool enable)
 		{
 			btnPrint.Enabled = enable;
 			btnPrint.BackColor = enable ? Color.FromArgb(77, 78, 83) : Color.FromArgb(142, 142, 142);
@@ -1828,7 +1827,6 @@ namespace IxlaDor
 			}
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool getRemoteFile(string from, string to)
 		{
 			if (useManufacturerVersions && from == "versions2.xml")
@@ -1918,7 +1916,6 @@ namespace IxlaDor
 			}
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool TryToFindHIDDeviceFromVIDPID()
 		{
 			Module1.HidD_GetHidGuid(out Guid hidGuid);
@@ -1961,7 +1958,6 @@ namespace IxlaDor
 		/// Writes one report to the device and reads its reply into the same array. True when the reply
 		/// echoes the command with status 0; false when no device was found.
 		/// </summary>
-		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool SendReport(byte[] report)
 		{
 			if (Module1.DeviceInterfaceDetailData == IntPtr.Zero)
@@ -2229,7 +2225,7 @@ namespace IxlaDor
 			}
 		}
 
-		private void ReportAndRequery([MarshalAs(UnmanagedType.U1)] bool succeeded, string action)
+		private void ReportAndRequery(bool succeeded, string action)
 		{
 			usbThreadState = byte.MaxValue;
 			if (succeeded)
