@@ -62,12 +62,12 @@ namespace IxlaDor
                 UsbGood = false;
                 if (usbDevicePath != null)
                 {
-                    WriteHandleToMyDevice = GlobalMembersCrash.CreateFileW(usbDevicePath, GlobalMembersCrash.GENERIC_WRITE, GlobalMembersCrash.FILE_SHARE_READ | GlobalMembersCrash.FILE_SHARE_WRITE, (void*)0, GlobalMembersCrash.OPEN_EXISTING, 0, null);
+                    WriteHandleToMyDevice = GlobalMembersCrash.CreateFileW(usbDevicePath, GlobalMembersCrash.GENERIC_WRITE, GlobalMembersCrash.FILE_SHARE_READ | GlobalMembersCrash.FILE_SHARE_WRITE, null, GlobalMembersCrash.OPEN_EXISTING, 0, null);
 
                     // The read handle is opened only when the write open left no error code.
                     if (GlobalMembersCrash.GetLastError() == 0)
                     {
-                        ReadHandleToMyDevice = GlobalMembersCrash.CreateFileW(UsbDevicePath, GlobalMembersCrash.GENERIC_READ, GlobalMembersCrash.FILE_SHARE_READ | GlobalMembersCrash.FILE_SHARE_WRITE, (void*)0, GlobalMembersCrash.OPEN_EXISTING, 0, null);
+                        ReadHandleToMyDevice = GlobalMembersCrash.CreateFileW(UsbDevicePath, GlobalMembersCrash.GENERIC_READ, GlobalMembersCrash.FILE_SHARE_READ | GlobalMembersCrash.FILE_SHARE_WRITE, null, GlobalMembersCrash.OPEN_EXISTING, 0, null);
 
                         if (GlobalMembersCrash.GetLastError() == 0)
                         {
@@ -121,7 +121,7 @@ namespace IxlaDor
         {
             bool status;    // return status
 
-            if (UsbGood == false)
+            if (!UsbGood)
                 return false;
 
             var thread = new Thread(ReadCrashLogThread);
@@ -132,7 +132,7 @@ namespace IxlaDor
                 CrashIdxCnt = idx;
                 thread.Start();
                 GlobalMembersCrash.Sleep(100);      // wait for thread to start
-                if (thread.IsAlive == true)
+                if (thread.IsAlive)
                     status = false;
                 else
                     status = true;
@@ -256,10 +256,8 @@ namespace IxlaDor
         /// </summary>
         private void CrashLog_Shown(object sender, EventArgs e)
         {
-            const bool TRUE = true;
-
             crashList.Items.Clear();
-            if (GetCrashLog(0, 0) == TRUE && this.reportData != null)
+            if (GetCrashLog(0, 0) && this.reportData != null)
             {
                 string lineString;
                 byte type;
@@ -267,8 +265,7 @@ namespace IxlaDor
                 uint word0;
 
                 // Word 0 of the summary is shown in hex as the error count.
-                string CountHex = String.Format("{0:X}", reportData[0]);
-                errorCountBox.Text = CountHex;
+                errorCountBox.Text = String.Format("{0:X}", reportData[0]);
                 lineString = String.Format("{0:D}", CrashIdxCnt);
                 errorReportsBox.Text = lineString;
                 int i;
@@ -277,7 +274,7 @@ namespace IxlaDor
                 int logCnt = CrashIdxCnt + 1;
                 for (i = 1; i < logCnt; i++)
                 {
-                    if (this.GetCrashLog(1, (byte)i) == TRUE)
+                    if (this.GetCrashLog(1, (byte)i))
                     {
                         if (this.reportData != null)
                         {
@@ -292,8 +289,7 @@ namespace IxlaDor
                             if (type != 0x63)
                             {
                                 // The type is printed in decimal, not hex.
-                                string Line1 = "Log " + i + ") Fault " + type;
-                                this.crashList.Items.Add(Line1);
+                                this.crashList.Items.Add("Log " + i + ") Fault " + type);
                                 lineString = String.Format("  D0 {0:X8}   D1 {1:X8}   D2 {2:X8}   D3 {3:X8}   D4 {4:X8}",
                                     reportData[1], reportData[2], reportData[3],
                                     reportData[4], reportData[5]);
@@ -317,8 +313,7 @@ namespace IxlaDor
                             }
                             else
                             {
-                                string Line0 = "Log " + i + ") Hard-Fault";
-                                this.crashList.Items.Add(Line0);
+                                this.crashList.Items.Add("Log " + i + ") Hard-Fault");
                                 lineString = String.Format("  R0 {0:X8}   R1 {1:X8}   R2 {2:X8}   R3 {3:X8}   R6 {4:X8}",
                                     reportData[1], reportData[2], reportData[3],
                                     reportData[4], reportData[5]);
