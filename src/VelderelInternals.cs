@@ -1,11 +1,6 @@
 global using FileTypeUsb = IxlaDor.FileType;
 using System;
 using System.Collections.Generic;
-using System.Security.Policy;
-using System.Threading;
-using System.Timers;
-using System.Windows.Forms;
-using Timer = System.Timers.Timer;
 
 namespace IxlaDor {
     // One enum under two names: VelderelFileInfo's (Primary, ...) and Form1's (FileTypeUsb.Firmware, ...).
@@ -208,7 +203,7 @@ namespace IxlaDor {
         /// has no match. Betas are not searched.
         /// </summary>
         public VelderelFileInfo fileInfoForType(FileType type) {
-            var result = (VelderelFileInfo)null;
+            VelderelFileInfo result = null;
             var i = 0;
             if (0 < files.Count) {
                 // Stops at the first match or after the last entry, so i never goes past the end.
